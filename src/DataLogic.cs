@@ -292,6 +292,43 @@ namespace NoteBoardLibrary
             }
         }
 
+        /// <summary>
+        /// 得到调性的音阶（I 至 VII 级和弦）
+        /// </summary>
+        /// <param name="keyInfo">调性</param>
+        /// <returns></returns>
+        public NamesResult GetMusicalScale(MusicKeyInfo keyInfo)
+        {
+            // The pitch tables are small and read whole, so no value is put into the SQL.
+            string sql = "SELECT `KeyId`,`PitchId`,`Name` FROM `SharpPitchNames` UNION SELECT `KeyId`,`PitchId`,`Name` FROM `MarkDownPitchNames`";
+            // Semitones of the major scale above the key; degrees II, III and VI are minor.
+            int[] steps = { 0, 2, 4, 5, 7, 9, 11 };
+            string[] names = new string[steps.Length];
+            try
+            {
+                OpenDatabase();
+
+                DataTable dt = database.GetDataSet(sql).Tables[0];
+                for (int i = 0; i < steps.Length; i++)
+                {
+                    // Each degree is spelled on the next letter up from the key's letter.
+                    int keyId = ((int)keyInfo.Key + steps[i]) % 12;
+                    int pitchId = ((int)keyInfo.Pitch - 1 + i) % 7 + 1;
+                    DataRow[] rows = dt.Select(string.Format("KeyId={0} AND PitchId={1}", keyId, pitchId));
+                    if (rows.Length == 0)
+                        return new NamesResult(false, "未找到匹配项", keyInfo);
+
+                    names[i] = rows[0]["Name"].ToString() + (i == 1 || i == 2 || i == 5 ? "m" : "");
+                }
+
+                return new NamesResult(true, "成功", keyInfo, names);
+            }
+            catch (Exception ex)
+            {
+                return new NamesResult(false, ex.Message, keyInfo);
+            }
+        }
+
         #endregion
 
         /// <summary>
