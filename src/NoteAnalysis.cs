@@ -506,9 +506,8 @@ namespace NoteBoardLibrary
         /// </summary>
         public void LabelsCopyTo(NoteLabels destination)
         {
-            // Only lyric and chord labels are cloned, not SharpOrFlatLabels, counts, fonts or
-            // stored text. The destination's lyricText and chordText are not filled, so its
-            // SetLabels cannot index them for these labels.
+            // Lyric, chord and #/b labels are cloned with their stored text, so the destination
+            // lays out like this one. Counts and fonts are not copied.
             Label[] tempLyricLabels = new Label[LyricLabels.Count];
             for (int i = 0; i < tempLyricLabels.Length; i++)
             {
@@ -533,6 +532,20 @@ namespace NoteBoardLibrary
                 tempChordLabels[i].Margin = ChordLabels[i].Margin;
             }
             destination.ChordLabels.AddRange(tempChordLabels);
+
+            Label[] tempSharpLabels = new Label[SharpOrFlatLabels.Count];
+            for (int i = 0; i < tempSharpLabels.Length; i++)
+            {
+                tempSharpLabels[i] = new Label();
+                tempSharpLabels[i].AutoSize = SharpOrFlatLabels[i].AutoSize;
+                tempSharpLabels[i].Name = SharpOrFlatLabels[i].Name;
+                tempSharpLabels[i].FlatStyle = SharpOrFlatLabels[i].FlatStyle;
+                tempSharpLabels[i].Margin = SharpOrFlatLabels[i].Margin;
+            }
+            destination.SharpOrFlatLabels.AddRange(tempSharpLabels);
+
+            destination.lyricText.AddRange(lyricText);
+            destination.chordText.AddRange(chordText);
         }
 
         #region 私有方法

@@ -290,15 +290,16 @@ namespace NoteBoardLibrary
                 PASLyricChordLabels lcl = new PASLyricChordLabels();
 
                 NoteTypes noteType = NoteAnalysis.AnalysisNote(notes[nextPos]);
-                for (; nextPos < notes.Length; nextPos++, noteType = NoteAnalysis.AnalysisNote(notes[nextPos]))
+                for (; nextPos < notes.Length; nextPos++)
                 {
+                    noteType = NoteAnalysis.AnalysisNote(notes[nextPos]);
                     switch (noteType)
                     {
                         case NoteTypes.Chord:
                             lcl.PrimaryNoteLabels.AddChordLabels(notes[nextPos].Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
                             // A lyric line right after a chord line belongs to it and is consumed
                             // in the same block.
-                            if (nextPos + 1 < notes.Length - 1 && NoteAnalysis.AnalysisNote(notes[nextPos + 1]) == NoteTypes.Lyrics)
+                            if (nextPos + 1 < notes.Length && NoteAnalysis.AnalysisNote(notes[nextPos + 1]) == NoteTypes.Lyrics)
                             {
                                 nextPos++;
                                 lcl.PrimaryNoteLabels.AddLyricLabels(GetLyricArray(notes[nextPos]));
@@ -382,14 +383,14 @@ namespace NoteBoardLibrary
                 NoteTypes noteType;
                 // Start-mark lines are recorded and passed over, and end-mark lines are passed
                 // over without being stored. The first other line ends the loop.
-                for (; nextPos < notes.Length - 1; nextPos++)
+                for (; nextPos < notes.Length; nextPos++)
                 {
                     noteType = NoteAnalysis.AnalysisNote(notes[nextPos]);
                     switch (noteType)
                     {
                         case NoteTypes.Chord:
                             noteInfo.Chords.AddRange(notes[nextPos].Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
-                            if (nextPos + 1 < notes.Length - 1 && NoteAnalysis.AnalysisNote(notes[nextPos + 1]) == NoteTypes.Lyrics)
+                            if (nextPos + 1 < notes.Length && NoteAnalysis.AnalysisNote(notes[nextPos + 1]) == NoteTypes.Lyrics)
                             {
                                 nextPos++;
                                 noteInfo.Lyrics.AddRange(GetLyricArray(notes[nextPos]));
@@ -411,7 +412,7 @@ namespace NoteBoardLibrary
                             // Brackets and braces around a scale-degree line are trimmed before
                             // splitting.
                             noteInfo.Chords.AddRange(notes[nextPos].Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
-                            if (nextPos + 1 < notes.Length - 1 && NoteAnalysis.AnalysisNote(notes[nextPos + 1]) == NoteTypes.Lyrics)
+                            if (nextPos + 1 < notes.Length && NoteAnalysis.AnalysisNote(notes[nextPos + 1]) == NoteTypes.Lyrics)
                             {
                                 nextPos++;
                                 noteInfo.Lyrics.AddRange(GetLyricArray(notes[nextPos]));
@@ -441,7 +442,7 @@ namespace NoteBoardLibrary
                     }
                 }
                 // An end mark directly after the block is attached to it as the previous mark.
-                if (nextPos + 1 < notes.Length - 1 && NoteAnalysis.AnalysisNote(notes[nextPos + 1]) == NoteTypes.EndMark)
+                if (nextPos + 1 < notes.Length && NoteAnalysis.AnalysisNote(notes[nextPos + 1]) == NoteTypes.EndMark)
                 {
                     nextPos++;
                     noteInfo.ContainPreviousMark = true;
@@ -592,8 +593,7 @@ namespace NoteBoardLibrary
 
             try
             {
-                // This overload opens for reading and writing, so a read-only file fails to load.
-                fs = new FileStream(fileFullPath, FileMode.Open);
+                fs = new FileStream(fileFullPath, FileMode.Open, FileAccess.Read);
                 fs.Seek(0, SeekOrigin.Begin);
                 sr = new StreamReader(fs, Encoding.UTF8);
                 while (!sr.EndOfStream)
