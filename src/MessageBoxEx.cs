@@ -270,7 +270,7 @@ namespace NoteBoardLibrary
         }
         public static DialogResult Show(IWin32Window owner, string text, string title, string buttonConfirmText, MessageBoxButtons buttons)
         {
-            MessageBoxEx msgBoxEx = new MessageBoxEx() { TitleString = title, ContentString = text, ButtonConfirmText = buttonConfirmText,MessageBoxButton=buttons };
+            MessageBoxEx msgBoxEx = new MessageBoxEx() { TitleString = title, ContentString = text, MessageBoxButton = buttons, ButtonConfirmText = buttonConfirmText };
             return msgBoxEx.ShowDialog(owner);
         }
         public static DialogResult Show(IWin32Window owner, string text, string title, string buttonConfirmText, MessageBoxButtons buttons, EventHandler confirmEventFunction)
