@@ -12,7 +12,7 @@ namespace NoteBoardLibrary
         /// <summary>
         /// 获取版本号的服务URL
         /// </summary>
-        private const string VersionService = "https://updates.example/NoteBoard/master/ver.txt";
+        public static string VersionService = "https://updates.example/NoteBoard/master/ver.txt";
 
         /// <summary>
         /// 是否有新版本

@@ -268,11 +268,9 @@ namespace NoteBoardLibrary
                         }
 
                         stream.Write(bArr, 0, size);
-                        size = responseStream.Read(bArr, 0, (int)bArr.Length);
-                        // Counts the size of the chunk just read, not the one just written; the
-                        // final read returns 0 and adds nothing, so the total equals bytes
-                        // received less the first chunk.
+                        // Counts the chunk just written, so the total reaches the bytes received.
                         AlreadyDownloadSize += size;
+                        size = responseStream.Read(bArr, 0, (int)bArr.Length);
                     }
 
 
