@@ -95,6 +95,20 @@ namespace NoteBoardLibrary.Tests
         }
 
         [Fact]
+        public void CloseBoxClosesWithCancelWhenReleasedInside()
+        {
+            var result = Answer(() => MessageBoxEx.Show(null, "text", "title", MessageBoxButtons.YesNoCancel), box =>
+            {
+                var close = box.Controls.OfType<PictureBox>().Single(p => p.Visible);
+                var onMouseUp = typeof(Control).GetMethod("OnMouseUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                onMouseUp.Invoke(close, new object[] { new MouseEventArgs(MouseButtons.Left, 1, close.Width + 5, 5, 0) });
+                Assert.True(box.Visible);
+                onMouseUp.Invoke(close, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+            });
+            Assert.Equal(DialogResult.Cancel, result);
+        }
+
+        [Fact]
         public void LongTextWrapsAndMakesTheFormTaller()
         {
             int height = 0, shortHeight = 0, width = 0;
