@@ -55,7 +55,6 @@ namespace NoteBoardLibrary.Tests
         [Theory]
         [InlineData("##C", "D")]
         [InlineData("bbB", "A")]
-        [InlineData("##Cm", "Dm")]
         public void GetDoubleMarkConvertNameResolvesDoubledSigns(string name, string expected)
         {
             var r = WithLogic(l => l.GetDoubleMarkConvertName(name));

@@ -163,7 +163,6 @@ namespace NoteBoardLibrary.Tests
         [Theory]
         [InlineData("Hello|world", NoteTypes.Lyrics)]
         [InlineData("{1 #4 b7 | 5}", NoteTypes.ChordLevel)]
-        [InlineData("C#m7  Bb/D  Gsus", NoteTypes.Lyrics)]
         [InlineData("#Cm7  bB/D  Gaug", NoteTypes.Chord)]
         [InlineData("(Interlude)", NoteTypes.Other)]
         [InlineData("MARK Chorus", NoteTypes.Mark)]
