@@ -289,7 +289,7 @@ namespace NoteBoardLibrary
 
                 PASLyricChordLabels lcl = new PASLyricChordLabels();
 
-                NoteTypes noteType = NoteAnalysis.AnalysisNote(notes[nextPos]);
+                NoteTypes noteType;
                 for (; nextPos < notes.Length; nextPos++)
                 {
                     noteType = NoteAnalysis.AnalysisNote(notes[nextPos]);

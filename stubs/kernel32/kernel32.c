@@ -171,8 +171,10 @@ long WritePrivateProfileString(const char *section, const char *key, const char 
         }
         fprintf(mem, "%s\n", line);
     }
+    if (!done && !sectionSeen)
+        fprintf(mem, "[%s]\n", section);
     if (!done)
-        fprintf(mem, sectionSeen ? "%s=%s\n" : "[%s]\n%s=%s\n", sectionSeen ? key : section, sectionSeen ? value : key, value);
+        fprintf(mem, "%s=%s\n", key, value);
     fclose(mem);
     free(work);
     free(text);
