@@ -117,12 +117,12 @@ namespace NoteBoardLibrary
 
                     foreach (NoteFileAttribute attr in noteAttribute)
                     {
-                        // Every segment gets the base key moved by the global offset. An offset of
-                        // 0 reuses the file's own key object.
-                        attr.KeyInfo = value != 0 ? originalKeyInfo.OffSet(value) : originalKeyInfo;
-                        // The scale is fetched for that key moved again by the segment's own
-                        // offset. On failure the old scale stays and the loop goes on.
-                        NamesResult musicalScale = database.GetMusicalScale(attr.KeyInfo.OffSet(attr.OffSet));
+                        // Every segment gets the base key moved by the global offset and then by
+                        // its own offset. With both offsets 0 the file's own key object is reused.
+                        attr.KeyInfo = (value != 0 ? originalKeyInfo.OffSet(value) : originalKeyInfo).OffSet(attr.OffSet);
+                        // The scale is fetched for that key. On failure the old scale stays and
+                        // the loop goes on.
+                        NamesResult musicalScale = database.GetMusicalScale(attr.KeyInfo);
                         if (musicalScale.IsSuccess)
                         {
                             attr.MusicalScale = musicalScale.Names;
@@ -409,9 +409,9 @@ namespace NoteBoardLibrary
                                 noteInfo.MusicalScale = attr.MusicalScale;
                                 TempKeyOffset = attr.OffSet;
                             }
-                            // Brackets and braces around a scale-degree line are trimmed before
-                            // splitting.
-                            noteInfo.Chords.AddRange(notes[nextPos].Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
+                            // Brackets and braces around a scale-degree line, and spaces
+                            // outside them, are trimmed before splitting.
+                            noteInfo.Chords.AddRange(notes[nextPos].Trim().Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
                             if (nextPos + 1 < notes.Length && NoteAnalysis.AnalysisNote(notes[nextPos + 1]) == NoteTypes.Lyrics)
                             {
                                 nextPos++;
@@ -517,7 +517,7 @@ namespace NoteBoardLibrary
                                         noteInfo.MusicalScale = attr.MusicalScale;
                                         TempKeyOffset = attr.OffSet;
                                     }
-                                    noteInfo.Chords.AddRange(notes[beforePos].Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
+                                    noteInfo.Chords.AddRange(notes[beforePos].Trim().Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
                                 }
                             }
                             break;
@@ -532,7 +532,7 @@ namespace NoteBoardLibrary
                                 noteInfo.MusicalScale = attr.MusicalScale;
                                 TempKeyOffset = attr.OffSet;
                             }
-                            noteInfo.Chords.AddRange(notes[beforePos].Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
+                            noteInfo.Chords.AddRange(notes[beforePos].Trim().Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
                             break;
                         case NoteTypes.Other:
                             noteInfo.Lyrics.Add(notes[beforePos].Trim(TrimChar));
@@ -785,6 +785,13 @@ namespace NoteBoardLibrary
                         numbers[i] = "7";
                     else if (numbers[i] == "7M|")
                         numbers[i] = "7|";
+                    // A bar before a sign stays in front of the chord that the rest of the token
+                    // gives.
+                    if (numbers[i].StartsWith("|#") || numbers[i].StartsWith("|b"))
+                    {
+                        numbers[i] = "|" + LevelToChord(numbers[i].Substring(1), musicalScale);
+                        continue;
+                    }
                     int startPos;
                     string name;
                     // One leading '#', 'b' or '|' stays in front of the name, and the digit after

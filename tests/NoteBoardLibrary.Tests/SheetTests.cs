@@ -32,7 +32,7 @@ namespace NoteBoardLibrary.Tests
         public void LoadingReadsTagsKeyAndKeyOffsetSegments()
         {
             string path = WriteSheet("[ti:Morning]", "[ar:Someone]", "[key:C]",
-                "[00:15.00]{1 5}", "[00:16.00]Hello|world", "[keyoffset:2]", "{1 4}", "Sing|on");
+                "[00:15.00]{1 5}", "[00:16.00]Hello|world", "[keyoffset:2]", "[00:20.00] {1 4}", "Sing|on");
             var note = new NoteResouce();
             int loaded = 0, tempChanged = 0;
             note.FileLoadFinished += (s, e) => loaded++;
@@ -53,6 +53,7 @@ namespace NoteBoardLibrary.Tests
 
             NoteInfo shifted = note.Next();
             Assert.True(shifted.IsKeyOffset);
+            Assert.Equal(new[] { "1", "4" }, shifted.Chords);
             Assert.Equal("D", shifted.KeyInfo.Name);
             Assert.Equal("D", shifted.MusicalScale[0]);
             Assert.Equal(2, note.TempKeyOffset);
@@ -128,12 +129,13 @@ namespace NoteBoardLibrary.Tests
         [Fact]
         public void TransposingMovesScalesAndCloseFileWritesTheKey()
         {
-            string path = WriteSheet("[key:C]", "{1 5 6 2M}", "la|la|la|la", "[keyoffset:5]", "{1}", "la");
+            string path = WriteSheet("[key:C]", "{1 5 6 2M |b7}", "la|la|la|la", "[keyoffset:5]", "{1}", "la");
             var note = Load(path);
             note.KeyOffset = 2;
             NoteInfo block = note.Next();
-            Assert.Equal("D/A/Bm/E", NoteResouce.LevelToChord(string.Join("/", block.Chords), block.MusicalScale));
+            Assert.Equal("D/A/Bm/E/|C", NoteResouce.LevelToChord(string.Join("/", block.Chords), block.MusicalScale));
             Assert.Equal("G", NoteResouce.LevelToChord(note.Next().Chords.Single(), note.CurrentNI.MusicalScale));
+            Assert.Equal("G", note.CurrentNI.KeyInfo.Name);
             note.CloseFile();
             note.Abort();
             Assert.Contains("[key:D]", File.ReadAllText(path));
@@ -163,6 +165,9 @@ namespace NoteBoardLibrary.Tests
         [Theory]
         [InlineData("Hello|world", NoteTypes.Lyrics)]
         [InlineData("{1 #4 b7 | 5}", NoteTypes.ChordLevel)]
+        [InlineData(" {1 5} ", NoteTypes.ChordLevel)]
+        [InlineData("{C E F}", NoteTypes.Chord)]
+        [InlineData("{B}", NoteTypes.Chord)]
         [InlineData("#Cm7  bB/D  Gaug", NoteTypes.Chord)]
         [InlineData("(Interlude)", NoteTypes.Other)]
         [InlineData("MARK Chorus", NoteTypes.Mark)]
