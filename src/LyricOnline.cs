@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -29,7 +30,7 @@ namespace NoteBoardLibrary
 
             //搞定getResult 中的内容
             int ulstart = res.IndexOf("<ul>");
-            int ulend = res.IndexOf("</ul>",ulstart);
+            int ulend = res.IndexOf("</ul>", Math.Max(ulstart, 0));
             // Only the first ul block is parsed; no ul or no closing tag gives an empty list.
             if (ulstart < 0 || ulend <= ulstart) return result;
 
@@ -38,7 +39,8 @@ namespace NoteBoardLibrary
             res = res.Substring(ulstart, ulend + 5 - ulstart);
 
             //去除特殊字符，防止xml解析出错
-            res = res.Replace("&gt;", ">").Replace("&lt;", "<").Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&amp;", "&").Replace("&", " ");
+            // The five XML entities stay for the parser to read; any other '&' becomes a space.
+            res = System.Text.RegularExpressions.Regex.Replace(res, "&(?!(gt|lt|quot|apos|amp);)", " ");
 
             XmlDocument xmlDoc = new XmlDocument();
             // A null resolver keeps LoadXml from fetching external DTDs or entities.
@@ -91,7 +93,7 @@ namespace NoteBoardLibrary
             {
                 foreach (string key in param.Keys)
                 {
-                    sb.AppendFormat("{0}={1}", key, param[key]);
+                    sb.AppendFormat("{0}={1}", Uri.EscapeDataString(key), Uri.EscapeDataString(param[key]));
                     sb.Append("&");
                 }
             }

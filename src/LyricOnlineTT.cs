@@ -21,9 +21,9 @@ namespace NoteBoardLibrary
         private const string LyricSearchService = "http://api.ttlyrics.com/v6/service?sh";
         private const string LyricGetService = "http://api.ttlyrics.com/v6/service?dl";
         /// <summary>
-        /// Holds the connect.sid cookie from the last response. GetLyrics clears it, and
-        /// GetLyricContent sends whatever the last search stored, so a download depends on a search
-        /// having run first.
+        /// Holds the connect.sid cookie from the last response that set one. GetLyrics clears it,
+        /// and GetLyricContent sends whatever the last search stored, so a download depends on a
+        /// search having run first.
         /// </summary>
         private static string ConnectSid;
         #endregion
@@ -97,8 +97,7 @@ namespace NoteBoardLibrary
             {
                 foreach (string key in param.Keys)
                 {
-                    // Keys and values are appended without URL encoding.
-                    sb.AppendFormat("{0}={1}", key, param[key]);
+                    sb.AppendFormat("{0}={1}", Uri.EscapeDataString(key), Uri.EscapeDataString(param[key]));
                     sb.Append("&");
                 }
             }
@@ -113,13 +112,13 @@ namespace NoteBoardLibrary
             try
             {
                 WebResponse response = request.GetResponse();
-                // A reply without set-cookie, or without a connect.sid entry, throws here. Only
-                // WebException is caught, so that error reaches the caller.
-                string cookieString = response.Headers.Get("set-cookie");
+                // A reply without set-cookie, or without a connect.sid entry, keeps the cookie
+                // already held.
+                string cookieString = response.Headers.Get("set-cookie") ?? string.Empty;
                 // Removing ";" and splitting on spaces leaves each cookie as one "name=value"
                 // token.
                 string[] cookies = cookieString.Replace(";", "").Split(new[] { " " }, StringSplitOptions.None);
-                ConnectSid = cookies.Where(x => x.Contains("connect.sid=")).First();
+                ConnectSid = cookies.Where(x => x.Contains("connect.sid=")).FirstOrDefault() ?? ConnectSid;
                 responseString = string.Empty;
                 using (Stream stream = response.GetResponseStream())
                 using (StreamReader streamReader = new StreamReader(stream, Encoding.UTF8))

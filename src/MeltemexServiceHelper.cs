@@ -105,9 +105,7 @@ namespace NoteBoardLibrary
             {
                 foreach (String key in param.Keys)
                 {
-                    // Keys and values are appended without URL encoding, so spaces, & or = inside
-                    // them change the query.
-                    sb.AppendFormat("{0}={1}", key, param[key]);
+                    sb.AppendFormat("{0}={1}", Uri.EscapeDataString(key), Uri.EscapeDataString(param[key]));
                     sb.Append("&");
                 }
             }
@@ -216,9 +214,6 @@ namespace NoteBoardLibrary
         /// <param name="fileFullPath"></param>
         public void Download(String url, string fileFullPath)
         {
-            // Kept in a field for the size-changed event, so a later Download call replaces the
-            // path reported by a running one.
-            this.fileFullPath = fileFullPath;
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "GET";
             request.UserAgent = "noteboardclient";
@@ -229,6 +224,8 @@ namespace NoteBoardLibrary
 
             new Thread(() =>
             {
+                // Waiting calls take turns, so one download runs at a time.
+                Monitor.Enter(terminateDownload);
                 //如果正在下载则等待
                 if (IsDownloading)
                 {
@@ -239,11 +236,14 @@ namespace NoteBoardLibrary
                         Thread.Sleep(100);
                     }
                 }
-                //否则重置下载终止信号
-                else if (terminateDownload.WaitOne(0)) terminateDownload.Reset();
+                //重置下载终止信号
+                if (terminateDownload.WaitOne(0)) terminateDownload.Reset();
 
                 alreadyDownloadSize = 0;
                 IsDownloading = true;
+                // Kept in a field for the size-changed event once this download runs.
+                this.fileFullPath = fileFullPath;
+                Monitor.Exit(terminateDownload);
                 HttpDownloadFinishedEventArgs finishArgs = null;
 
                 try

@@ -110,6 +110,45 @@ namespace NoteBoardLibrary.Tests
             File.Delete(target);
 
             Assert.Contains("Not Found", MeltemexServiceHelper.HttpRequest(ConstDatas.MeltemexService + "missing.lrc", RequestMethod.GET, null));
+            // The whole value is the key, "&" and all, so no song matches it.
+            Assert.DoesNotContain("<ul>", MeltemexServiceHelper.HttpRequest("http://music.taihe.com/search/lrc", RequestMethod.GET,
+                new Dictionary<string, string> { { "key", "Evening" + services.Tag + "&Day" } }));
+        }
+
+        [Fact]
+        public void QueuedDownloadsRunOneAfterAnotherAfterAStop()
+        {
+            string url = "http://127.0.0.1:" + services.Port + "/files/" + morning;
+            string[] targets = { Path.GetTempFileName(), Path.GetTempFileName(), Path.GetTempFileName() };
+            var helper = new MeltemexServiceHelper();
+            var events = new List<string>();
+            var done = new CountdownEvent(3);
+            helper.HttpDownloadFinished += (s, e) => { lock (events) events.Add("done " + e.FileFullPath + " " + e.IsSuccess); done.Signal(); };
+            helper.HttpDownloadSizeChanged += (s, e) =>
+            {
+                lock (events) events.Add("size " + e.FileFullPath);
+                if (events.Count == 1)
+                {
+                    // Two more wait behind the running one, which is then stopped.
+                    helper.Download(url, targets[1]);
+                    Thread.Sleep(150);
+                    helper.Download(url, targets[2]);
+                    Thread.Sleep(300);
+                    helper.StopDownload();
+                }
+                else if (events.Count(x => x == "size " + targets[1]) == 1)
+                    Thread.Sleep(300);
+            };
+            helper.Download(url, targets[0]);
+            Assert.True(done.Wait(10000));
+
+            var finished = events.Where(x => x.StartsWith("done")).ToList();
+            Assert.Equal(new[] { "done " + targets[0] + " False", "done " + targets[1] + " True", "done " + targets[2] + " True" }, finished);
+            // Each one reports its own file, and the last starts after the one before it ends.
+            Assert.Equal(new[] { targets[0], targets[1], targets[2] }, events.Where(x => x.StartsWith("size ")).Select(x => x.Substring(5)).Distinct());
+            Assert.True(events.IndexOf("size " + targets[2]) > events.IndexOf(finished[1]));
+            foreach (string target in targets)
+                File.Delete(target);
         }
 
         private static HttpDownloadFinishedEventArgs Download(string url, string target, Action<MeltemexServiceHelper> watch)
@@ -134,6 +173,9 @@ namespace NoteBoardLibrary.Tests
             Assert.Equal("http://music.taihe.com/files/" + services.Tag + "-evening.lrc", hit.url);
 
             Assert.Empty(LyricOnline.GetLyrics("Noon" + services.Tag));
+            Assert.Empty(LyricOnline.GetLyrics("Evening" + services.Tag + "&Day"));
+            // A page without results or the no-result text.
+            Assert.Empty(LyricOnline.GetLyrics(""));
         }
 
         [Fact]
