@@ -435,6 +435,9 @@ namespace NoteBoardLibrary
                 // loop.
                 foreach (var item in infos)
                 {
+                    // Each item renews the idle time, so the timer does not close the connection
+                    // mid-loop.
+                    OpenDatabase();
                     sql = string.Format("SELECT COUNT(1) FROM `Lcis` WHERE `FileName`=\"{0}\"", EscapeSql(item.name, '"'));
                     // FileName is the uniqueness key. An existing entry is reported as a success
                     // with "已存在" and is not inserted again.

@@ -110,19 +110,22 @@ namespace NoteBoardLibrary
         /// <param name="newConnectionString"></param>
         public void SetConnectionString(string newConnectionString)
         {
-            // A new connection object replaces the old one without closing it, so an open
-            // connection or pending transaction on the previous object is left as it was.
+            // The old connection is disposed before a new one replaces it, which closes it and
+            // rolls back a pending transaction.
             ConnectionString = newConnectionString;
             if (databaseType == DbType.SqlServer)
             {
+                connection.Dispose();
                 connection = new SqlConnection(ConnectionString);
             }
             else if (databaseType == DbType.Excel)
             {
+                oleConnection.Dispose();
                 oleConnection = new OleDbConnection(ConnectionString);
             }
             else if (databaseType == DbType.Sqlite)
             {
+                sqliteConnection.Dispose();
                 sqliteConnection = new SQLiteConnection(ConnectionString);
             }
         }
@@ -259,6 +262,7 @@ namespace NoteBoardLibrary
             {
                 SqlCommand cmd = new SqlCommand();
                 cmd = connection.CreateCommand();
+                cmd.Transaction = transaction;
                 cmd.CommandText = CommandText;
                 SqlDataAdapter sqlDa = new SqlDataAdapter();
                 sqlDa.SelectCommand = cmd;
@@ -268,6 +272,7 @@ namespace NoteBoardLibrary
             {
                 OleDbCommand cmd = new OleDbCommand();
                 cmd = oleConnection.CreateCommand();
+                cmd.Transaction = oleTransaction;
                 cmd.CommandText = CommandText;
 
                 OleDbDataAdapter oleDb = new OleDbDataAdapter();
@@ -304,6 +309,7 @@ namespace NoteBoardLibrary
             {
                 SqlCommand cmd = new SqlCommand();
                 cmd = connection.CreateCommand();
+                cmd.Transaction = transaction;
                 cmd.CommandText = CommandText;
                 SqlDataAdapter sqlDa = new SqlDataAdapter();
                 sqlDa.SelectCommand = cmd;
@@ -313,6 +319,7 @@ namespace NoteBoardLibrary
             {
                 OleDbCommand cmd = new OleDbCommand();
                 cmd = oleConnection.CreateCommand();
+                cmd.Transaction = oleTransaction;
                 cmd.CommandText = CommandText;
 
                 OleDbDataAdapter oleDb = new OleDbDataAdapter();
@@ -353,6 +360,7 @@ namespace NoteBoardLibrary
             {
                 SqlCommand cmd = new SqlCommand();
                 cmd = connection.CreateCommand();
+                cmd.Transaction = transaction;
                 cmd.CommandText = CommandText;
                 iRs = cmd.ExecuteNonQuery();
             }
@@ -360,6 +368,7 @@ namespace NoteBoardLibrary
             {
                 OleDbCommand cmd = new OleDbCommand();
                 cmd = oleConnection.CreateCommand();
+                cmd.Transaction = oleTransaction;
                 cmd.CommandText = CommandText;
                 iRs = cmd.ExecuteNonQuery();
             }
@@ -388,6 +397,7 @@ namespace NoteBoardLibrary
             {
                 SqlCommand cmd = new SqlCommand();
                 cmd = connection.CreateCommand();
+                cmd.Transaction = transaction;
                 cmd.CommandText = CommandText;
                 // The reader is disposed right after reading HasRows so the connection is free for
                 // the next command; a query returning zero rows gives false.
@@ -398,6 +408,7 @@ namespace NoteBoardLibrary
             {
                 OleDbCommand cmd = new OleDbCommand();
                 cmd = oleConnection.CreateCommand();
+                cmd.Transaction = oleTransaction;
                 cmd.CommandText = CommandText;
                 using (OleDbDataReader reader = cmd.ExecuteReader())
                     bRs = reader.HasRows;

@@ -46,9 +46,8 @@ namespace NoteBoardLibrary
             set
             {
                 Font oldFont = primaryLyricsFont;
-                // Keeping the size requires an earlier font. On the first assignment oldFont is
-                // null, and this line would throw.
-                if (KeepFontSize)
+                // Keeping the size needs an earlier font, so the first assignment keeps its own.
+                if (KeepFontSize && oldFont != null)
                     primaryLyricsFont = new Font(value.FontFamily, oldFont.Size, value.Style, value.Unit, value.GdiCharSet);
                 else
                     primaryLyricsFont = value;
@@ -75,7 +74,7 @@ namespace NoteBoardLibrary
             set
             {
                 Font oldFont = primaryChordFont;
-                if (KeepFontSize)
+                if (KeepFontSize && oldFont != null)
                     primaryChordFont = new Font(value.FontFamily, oldFont.Size, value.Style, value.Unit, value.GdiCharSet);
                 else
                     primaryChordFont = value;
@@ -101,7 +100,7 @@ namespace NoteBoardLibrary
             set
             {
                 Font oldFont = secondaryLyricsFont;
-                if (KeepFontSize)
+                if (KeepFontSize && oldFont != null)
                     secondaryLyricsFont = new Font(value.FontFamily, oldFont.Size, value.Style, value.Unit, value.GdiCharSet);
                 else
                     secondaryLyricsFont = value;
@@ -127,7 +126,7 @@ namespace NoteBoardLibrary
             set
             {
                 Font oldFont = secondaryChordFont;
-                if (KeepFontSize)
+                if (KeepFontSize && oldFont != null)
                     secondaryChordFont = new Font(value.FontFamily, oldFont.Size, value.Style, value.Unit, value.GdiCharSet);
                 else
                     secondaryChordFont = value;
@@ -153,7 +152,7 @@ namespace NoteBoardLibrary
             set
             {
                 Font oldFont = primaryMusicFont;
-                if (KeepFontSize)
+                if (KeepFontSize && oldFont != null)
                     primaryMusicFont = new Font(value.FontFamily, oldFont.Size, value.Style, value.Unit, value.GdiCharSet);
                 else
                     primaryMusicFont = value;
@@ -179,7 +178,7 @@ namespace NoteBoardLibrary
             set
             {
                 Font oldFont = secondaryMusicFont;
-                if (KeepFontSize)
+                if (KeepFontSize && oldFont != null)
                     secondaryMusicFont = new Font(value.FontFamily, oldFont.Size, value.Style, value.Unit, value.GdiCharSet);
                 else
                     secondaryMusicFont = value;
@@ -204,7 +203,7 @@ namespace NoteBoardLibrary
             set
             {
                 Font oldFont = markFont;
-                if (KeepFontSize)
+                if (KeepFontSize && oldFont != null)
                     markFont = new Font(value.FontFamily, oldFont.Size, value.Style, value.Unit, value.GdiCharSet);
                 else
                     markFont = value;

@@ -253,8 +253,9 @@ namespace NoteBoardLibrary
         public static DialogResult Show(IWin32Window owner,string text,string title,System.Drawing.Size size)
         {
             // Size is assigned before the text, so the wrap test uses the given width.
-            // ContentString may still reset the size limits afterwards.
+            // ContentString fits the size limits to the text, so the given size is set again.
             MessageBoxEx msgBoxEx = new MessageBoxEx(owner) { MaximumSize=size,MinimumSize=size,Size=size,TitleString = title, ContentString = text };
+            msgBoxEx.MaximumSize = msgBoxEx.MinimumSize = size;
             return msgBoxEx.ShowDialog(owner);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -23,13 +24,14 @@ namespace NoteBoardLibrary
             if (!path.Contains("\\"))
                 path = path + "\\";
             // The constructor swallows any read failure, so a missing or malformed file leaves the
-            // properties at whatever ReadIniFile had assigned before it threw.
+            // properties at whatever ReadIniFile had assigned before it threw, and the fallback
+            // lyric font when none was read.
             ini = new IniFile(Path.Combine(path, ConfigFile));
             try
             {
                 ReadIniFile();
             }
-            catch { }
+            catch { LyricFont = LyricFont ?? new Font("微软雅黑", 20f); }
         }
         private IniFile ini;
         /// <summary>
@@ -137,9 +139,9 @@ namespace NoteBoardLibrary
                     ini.IniWriteValue(ColorSection, "StatusColor", ColorTranslator.ToHtml(StatusColor));
                     break;
                 case WriteIniFileType.LyricFont:
-                    // Stored as "family,size", which ReadIniFile splits on the comma. Throws if
-                    // LyricFont is null.
-                    ini.IniWriteValue(FontSection, "LyricFont", $"{LyricFont.FontFamily.Name},{LyricFont.Size}");
+                    // Stored as "family,size" with a '.' decimal point, which ReadIniFile splits on
+                    // the comma. Throws if LyricFont is null.
+                    ini.IniWriteValue(FontSection, "LyricFont", $"{LyricFont.FontFamily.Name},{LyricFont.Size.ToString(CultureInfo.InvariantCulture)}");
                     break;
                 case WriteIniFileType.LyricFontStyle:
                     var list = new System.Collections.Generic.List<string>();
@@ -200,7 +202,7 @@ namespace NoteBoardLibrary
             float size = 9f;
             if (value.Length == 1)
                 LyricFont = new Font(value[0], size, style);
-            else if (value.Length == 2 && float.TryParse(value[1], out size))
+            else if (value.Length == 2 && float.TryParse(value[1], NumberStyles.Float, CultureInfo.InvariantCulture, out size))
                 LyricFont = new Font(value[0], size, style);
             else
                 LyricFont = new Font("微软雅黑", 20f);

@@ -123,6 +123,11 @@ namespace NoteBoardLibrary.Tests
             });
             Assert.True(height > shortHeight, $"{height} <= {shortHeight}");
             Assert.Equal(width - 20, content.Value.Width);
+
+            var size = new System.Drawing.Size(400, 300);
+            System.Drawing.Size[] shown = null;
+            Answer(() => MessageBoxEx.Show(null, "text", "title", size), box => { shown = new[] { box.Size, box.MinimumSize, box.MaximumSize }; box.Close(); });
+            Assert.Equal(new[] { size, size, size }, shown);
         }
     }
 }
