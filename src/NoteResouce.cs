@@ -309,7 +309,7 @@ namespace NoteBoardLibrary
                             lcl.PrimaryNoteLabels.AddLyricLabels(GetLyricArray(notes[nextPos]));
                             break;
                         case NoteTypes.Other:
-                            lcl.PrimaryNoteLabels.AddLyricLabel(notes[nextPos].Trim(TrimChar));
+                            lcl.PrimaryNoteLabels.AddLyricLabel(notes[nextPos].Trim().Trim(TrimChar));
                             break;
                         case NoteTypes.Mark:
                             lcl.ContainMark = true;
@@ -422,7 +422,7 @@ namespace NoteBoardLibrary
                             noteInfo.Lyrics.AddRange(GetLyricArray(notes[nextPos]));
                             break;
                         case NoteTypes.Other:
-                            noteInfo.Lyrics.Add(notes[nextPos].Trim(TrimChar));
+                            noteInfo.Lyrics.Add(notes[nextPos].Trim().Trim(TrimChar));
                             break;
                         case NoteTypes.Mark:
                             noteInfo.ContainNextMark = true;
@@ -535,7 +535,7 @@ namespace NoteBoardLibrary
                             noteInfo.Chords.AddRange(notes[beforePos].Trim().Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
                             break;
                         case NoteTypes.Other:
-                            noteInfo.Lyrics.Add(notes[beforePos].Trim(TrimChar));
+                            noteInfo.Lyrics.Add(notes[beforePos].Trim().Trim(TrimChar));
                             break;
                         case NoteTypes.EndMark:
                             noteInfo.ContainPreviousMark = true;

@@ -82,7 +82,7 @@ namespace NoteBoardLibrary.Tests
         public void SteppingForwardReadsEveryLineAndBackAgain()
         {
             string path = WriteSheet("Intro", "MARK Verse", "C G", "one|two", "{1 5}", "three|four",
-                "END MARK Verse", "(solo)", "F C", "last|line");
+                "END MARK Verse", "[00:30.00] (solo)", "F C", "last|line");
             var note = Load(path);
             Assert.True(note.NoteIsBegin);
 
