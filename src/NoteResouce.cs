@@ -309,7 +309,7 @@ namespace NoteBoardLibrary
                             lcl.PrimaryNoteLabels.AddLyricLabels(GetLyricArray(notes[nextPos]));
                             break;
                         case NoteTypes.Other:
-                            lcl.PrimaryNoteLabels.AddLyricLabel(notes[nextPos].Trim().Trim(TrimChar));
+                            lcl.PrimaryNoteLabels.AddLyricLabel(notes[nextPos].Trim(TrimChar));
                             break;
                         case NoteTypes.Mark:
                             lcl.ContainMark = true;
@@ -409,9 +409,9 @@ namespace NoteBoardLibrary
                                 noteInfo.MusicalScale = attr.MusicalScale;
                                 TempKeyOffset = attr.OffSet;
                             }
-                            // Brackets and braces around a scale-degree line, and spaces
-                            // outside them, are trimmed before splitting.
-                            noteInfo.Chords.AddRange(notes[nextPos].Trim().Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
+                            // Brackets and braces around a scale-degree line are trimmed before
+                            // splitting.
+                            noteInfo.Chords.AddRange(notes[nextPos].Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
                             if (nextPos + 1 < notes.Length && NoteAnalysis.AnalysisNote(notes[nextPos + 1]) == NoteTypes.Lyrics)
                             {
                                 nextPos++;
@@ -422,7 +422,7 @@ namespace NoteBoardLibrary
                             noteInfo.Lyrics.AddRange(GetLyricArray(notes[nextPos]));
                             break;
                         case NoteTypes.Other:
-                            noteInfo.Lyrics.Add(notes[nextPos].Trim().Trim(TrimChar));
+                            noteInfo.Lyrics.Add(notes[nextPos].Trim(TrimChar));
                             break;
                         case NoteTypes.Mark:
                             noteInfo.ContainNextMark = true;
@@ -517,7 +517,7 @@ namespace NoteBoardLibrary
                                         noteInfo.MusicalScale = attr.MusicalScale;
                                         TempKeyOffset = attr.OffSet;
                                     }
-                                    noteInfo.Chords.AddRange(notes[beforePos].Trim().Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
+                                    noteInfo.Chords.AddRange(notes[beforePos].Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
                                 }
                             }
                             break;
@@ -532,10 +532,10 @@ namespace NoteBoardLibrary
                                 noteInfo.MusicalScale = attr.MusicalScale;
                                 TempKeyOffset = attr.OffSet;
                             }
-                            noteInfo.Chords.AddRange(notes[beforePos].Trim().Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
+                            noteInfo.Chords.AddRange(notes[beforePos].Trim(TrimChar).Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
                             break;
                         case NoteTypes.Other:
-                            noteInfo.Lyrics.Add(notes[beforePos].Trim().Trim(TrimChar));
+                            noteInfo.Lyrics.Add(notes[beforePos].Trim(TrimChar));
                             break;
                         case NoteTypes.EndMark:
                             noteInfo.ContainPreviousMark = true;
@@ -692,7 +692,8 @@ namespace NoteBoardLibrary
                             }
                         }
 
-                        nk.Notes.Add(noteLine.ToString());
+                        // Spaces left beside a removed tag are trimmed too.
+                        nk.Notes.Add(noteLine.ToString().Trim());
                         noteLine.Clear();
                     }
                 }
