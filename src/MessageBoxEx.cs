@@ -17,7 +17,6 @@ namespace NoteBoardLibrary
         private IContainer components = null;
         private int buttonLocationY;
         MessageBoxButtons buttons;
-        private EventHandler ds;
         private Panel panelMain;
         private PictureBox pictureBoxClose;
         private Label label_caption;
@@ -46,7 +45,6 @@ namespace NoteBoardLibrary
                 {
                     int length = value.Length;
                     int perLineWordNum = 19;
-                    float perWordWidth = (float)(this.labelContent.Width / (float)(this.labelContent.Text.Length));
                     int lineHeight = 25;
 
                     // Line count is length divided by 19, rounded up: 40 characters give 40 / 19 =
@@ -153,37 +151,7 @@ namespace NoteBoardLibrary
         {
             get { return this.labelContent.Size; }
         }
-        /// <summary>
-        /// Handlers are combined with a compare-and-swap retry loop. A concurrent add or remove
-        /// causes another attempt instead of being lost.
-        /// </summary>
-        public event EventHandler buttonConfirmClicked
-        {
-            add
-            {
-                EventHandler handler2;
-                EventHandler ds = this.ds;
-                do
-                {
-                    handler2 = ds;
-                    EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-                    ds = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.ds, handler3, handler2);
-                }
-                while (ds != handler2);
-            }
-            remove
-            {
-                EventHandler handler2;
-                EventHandler ds = this.ds;
-                do
-                {
-                    handler2 = ds;
-                    EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-                    ds = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.ds, handler3, handler2);
-                }
-                while (ds != handler2);
-            }
-        }
+        public event EventHandler buttonConfirmClicked;
         public MessageBoxEx()
         {
             InitializeComponent();
@@ -197,21 +165,21 @@ namespace NoteBoardLibrary
         {
             if (owner != null)
             {
-                NoteConfig Config = new NoteConfig();
-                this.BackColor = Config.BackColor3;
+                NoteConfig config = new NoteConfig();
+                this.BackColor = config.BackColor3;
                 foreach (Control co in Controls)
                 {
-                    co.ForeColor = Config.ForeColor;
-                    co.BackColor = Config.BackColor3;
+                    co.ForeColor = config.ForeColor;
+                    co.BackColor = config.BackColor3;
                 }
                 foreach (Control co in this.panelMain.Controls)
                 {
-                    co.ForeColor = Config.ForeColor;
-                    co.BackColor = Config.BackColor;
+                    co.ForeColor = config.ForeColor;
+                    co.BackColor = config.BackColor;
                 }
                 // The loop over the form's controls also repaints the panel with BackColor3, so
                 // the panel is set back here.
-                this.panelMain.BackColor = Config.BackColor;
+                this.panelMain.BackColor = config.BackColor;
             }
         }
         public static DialogResult Show(string text)
@@ -303,9 +271,9 @@ namespace NoteBoardLibrary
         {
             if (sender == buttonConfirm)
             {
-                if (ds != null)
+                if (buttonConfirmClicked != null)
                 {
-                    ds(this, EventArgs.Empty);
+                    buttonConfirmClicked(this, EventArgs.Empty);
                 }
             }
             object tag = ((Button)sender).Tag;
@@ -358,7 +326,7 @@ namespace NoteBoardLibrary
         }
         private void InitializeComponent()
         {
-            ComponentResourceManager Resources = new System.ComponentModel.ComponentResourceManager(typeof(NoteBoardLibrary.MessageBoxEx));
+            ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(NoteBoardLibrary.MessageBoxEx));
             this.panelMain = new System.Windows.Forms.Panel();
             this.buttonCancel = new System.Windows.Forms.Button();
             this.labelContent = new System.Windows.Forms.Label();
@@ -469,7 +437,7 @@ namespace NoteBoardLibrary
             base.Controls.Add(this.label_caption);
             base.Controls.Add(this.pictureBoxClose);
             base.Controls.Add(this.panelMain);
-            base.Icon = ((System.Drawing.Icon)(Resources.GetObject("$this.Icon")));
+            base.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             base.KeyPreview = true;
             this.MaximumSize = new System.Drawing.Size(290, 190);
             this.MinimumSize = new System.Drawing.Size(290, 190);
