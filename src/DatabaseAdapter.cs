@@ -260,8 +260,7 @@ namespace NoteBoardLibrary
 
             if (databaseType == DbType.SqlServer)
             {
-                SqlCommand cmd = new SqlCommand();
-                cmd = connection.CreateCommand();
+                SqlCommand cmd = connection.CreateCommand();
                 cmd.Transaction = transaction;
                 cmd.CommandText = CommandText;
                 SqlDataAdapter sqlDa = new SqlDataAdapter();
@@ -270,8 +269,7 @@ namespace NoteBoardLibrary
             }
             else if(databaseType == DbType.Excel)
             {
-                OleDbCommand cmd = new OleDbCommand();
-                cmd = oleConnection.CreateCommand();
+                OleDbCommand cmd = oleConnection.CreateCommand();
                 cmd.Transaction = oleTransaction;
                 cmd.CommandText = CommandText;
 
@@ -281,8 +279,7 @@ namespace NoteBoardLibrary
             }
             else if(databaseType == DbType.Sqlite)
             {
-                SQLiteCommand cmd = new SQLiteCommand();
-                cmd = sqliteConnection.CreateCommand();
+                SQLiteCommand cmd = sqliteConnection.CreateCommand();
                 cmd.CommandText = CommandText;
 
                 SQLiteDataAdapter sqlite = new SQLiteDataAdapter();
@@ -300,40 +297,28 @@ namespace NoteBoardLibrary
         /// <returns>返回第一行第一列</returns>
         public string ExecuteScalar(string CommandText)
         {
-            DataSet ds = new DataSet();
             object rs = null;
 
-            // Only cmd.ExecuteScalar is used in each branch; the adapters built alongside it do
-            // not take part in the result.
             if (databaseType == DbType.SqlServer)
             {
-                SqlCommand cmd = new SqlCommand();
-                cmd = connection.CreateCommand();
+                SqlCommand cmd = connection.CreateCommand();
                 cmd.Transaction = transaction;
                 cmd.CommandText = CommandText;
-                SqlDataAdapter sqlDa = new SqlDataAdapter();
-                sqlDa.SelectCommand = cmd;
                 rs = cmd.ExecuteScalar();
             }
             else if (databaseType == DbType.Excel)
             {
-                OleDbCommand cmd = new OleDbCommand();
-                cmd = oleConnection.CreateCommand();
+                OleDbCommand cmd = oleConnection.CreateCommand();
                 cmd.Transaction = oleTransaction;
                 cmd.CommandText = CommandText;
 
-                OleDbDataAdapter oleDb = new OleDbDataAdapter();
-                oleDb.SelectCommand = cmd;
                 rs = cmd.ExecuteScalar();
             }
             else if (databaseType == DbType.Sqlite)
             {
-                SQLiteCommand cmd = new SQLiteCommand();
-                cmd = sqliteConnection.CreateCommand();
+                SQLiteCommand cmd = sqliteConnection.CreateCommand();
                 cmd.CommandText = CommandText;
 
-                SQLiteDataAdapter sqlite = new SQLiteDataAdapter();
-                sqlite.SelectCommand = cmd;
                 rs = cmd.ExecuteScalar();
             }
 
@@ -358,24 +343,21 @@ namespace NoteBoardLibrary
 
             if (databaseType == DbType.SqlServer)
             {
-                SqlCommand cmd = new SqlCommand();
-                cmd = connection.CreateCommand();
+                SqlCommand cmd = connection.CreateCommand();
                 cmd.Transaction = transaction;
                 cmd.CommandText = CommandText;
                 iRs = cmd.ExecuteNonQuery();
             }
             else if (databaseType == DbType.Excel)
             {
-                OleDbCommand cmd = new OleDbCommand();
-                cmd = oleConnection.CreateCommand();
+                OleDbCommand cmd = oleConnection.CreateCommand();
                 cmd.Transaction = oleTransaction;
                 cmd.CommandText = CommandText;
                 iRs = cmd.ExecuteNonQuery();
             }
             else if (databaseType == DbType.Sqlite)
             {
-                SQLiteCommand cmd = new SQLiteCommand();
-                cmd = sqliteConnection.CreateCommand();
+                SQLiteCommand cmd = sqliteConnection.CreateCommand();
                 cmd.CommandText = CommandText;
                 iRs = cmd.ExecuteNonQuery();
             }
@@ -395,8 +377,7 @@ namespace NoteBoardLibrary
 
             if (databaseType == DbType.SqlServer)
             {
-                SqlCommand cmd = new SqlCommand();
-                cmd = connection.CreateCommand();
+                SqlCommand cmd = connection.CreateCommand();
                 cmd.Transaction = transaction;
                 cmd.CommandText = CommandText;
                 // The reader is disposed right after reading HasRows so the connection is free for
@@ -406,8 +387,7 @@ namespace NoteBoardLibrary
             }
             else if (databaseType == DbType.Excel)
             {
-                OleDbCommand cmd = new OleDbCommand();
-                cmd = oleConnection.CreateCommand();
+                OleDbCommand cmd = oleConnection.CreateCommand();
                 cmd.Transaction = oleTransaction;
                 cmd.CommandText = CommandText;
                 using (OleDbDataReader reader = cmd.ExecuteReader())
@@ -415,8 +395,7 @@ namespace NoteBoardLibrary
             }
             else if (databaseType == DbType.Sqlite)
             {
-                SQLiteCommand cmd = new SQLiteCommand();
-                cmd = sqliteConnection.CreateCommand();
+                SQLiteCommand cmd = sqliteConnection.CreateCommand();
                 cmd.CommandText = CommandText;
                 using (SQLiteDataReader reader = cmd.ExecuteReader())
                     bRs = reader.HasRows;
