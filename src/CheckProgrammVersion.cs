@@ -25,13 +25,13 @@ namespace NoteBoardLibrary
             try
             {
                 //得到当前程序版本号
-                string currentPath = AppDomain.CurrentDomain.BaseDirectory + "\\NoteBoardForChordLyrics.exe"; ;
+                string currentPath = AppDomain.CurrentDomain.BaseDirectory + "\\NoteBoardForChordLyrics.exe";
                 // Reads the version of the main executable next to this library, not this
                 // assembly's own version.
                 string currentVersion = System.Diagnostics.FileVersionInfo.GetVersionInfo(currentPath).FileVersion;
 
                 //从网上得到最新版本号
-                VersionInfo latestVersionInfo = new VersionInfo();
+                VersionInfo latestVersionInfo;
                 try
                 {
                     // A separate try block so that a network or JSON failure is logged before

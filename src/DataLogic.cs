@@ -356,7 +356,7 @@ namespace NoteBoardLibrary
             if (!string.IsNullOrEmpty(artist))
                 sql += string.Format(" AND `Artists` LIKE \"%{0}%\"", EscapeSql(artist, '"'));
 
-            List<NoteBoardLibrary.MeltemexInfo> ret = new List<NoteBoardLibrary.MeltemexInfo>();
+            List<MeltemexInfo> ret = new List<MeltemexInfo>();
             try
             {
                 OpenDatabase();
@@ -491,7 +491,7 @@ namespace NoteBoardLibrary
                 database.Open();
 
             // Every access renews the idle timestamp that the timer checks.
-            dtLastHandleDb = System.DateTime.Now;
+            dtLastHandleDb = DateTime.Now;
             // The timer keeps firing every 60 s until an idle check finds no recent access.
             if (!disconnectTimer.Enabled)
                 disconnectTimer.Enabled = true;
@@ -505,7 +505,7 @@ namespace NoteBoardLibrary
         /// <param name="e"></param>
         private void disconnectTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            DateTime now = System.DateTime.Now;
+            DateTime now = DateTime.Now;
             // Idle means no access for more than 60 s. Because checks are 60 s apart, the close
             // happens 60 to 120 s after last use.
             if (database.IsConnected && dtLastHandleDb.AddSeconds(disconnectTimerInterval) < now)

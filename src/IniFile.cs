@@ -45,7 +45,7 @@ namespace NoteBoardLibrary
         {
             // Values are cut to 254 characters, and a missing key gives "".
             StringBuilder temp = new StringBuilder(255);
-            int i = GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
+            GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
             return temp.ToString();
         }
 
@@ -54,7 +54,7 @@ namespace NoteBoardLibrary
             // With a null key this lists the section's key names, separated by '\0'. Results
             // longer than the 1024-byte buffer are cut, and entries starting with '#' are dropped.
             byte[] temp = new byte[1024];
-            int i = GetPrivateProfileString(section, key, "", temp, 1024, this.path);
+            int i = GetPrivateProfileString(section, key, "", temp, temp.Length, this.path);
             // i counts the characters copied, without the final '\0'.
             string localString = Encoding.Default.GetString(temp, 0, i);
             var array = localString.Split(new char[] { '\0' }, StringSplitOptions.RemoveEmptyEntries);
@@ -85,7 +85,6 @@ namespace NoteBoardLibrary
 
         public string[] IniReadSections(string sectionKey)
         {
-            var lst = new List<string>();
             var array = IniReadSections();
             // Substring match, so "Song" also finds "MySong" and "Song12".
             return array.Where(s => s.Contains(sectionKey)).ToArray();
@@ -93,7 +92,6 @@ namespace NoteBoardLibrary
 
         public string[] IniReadSections(string sectionKey, int resultLength)
         {
-            var lst = new List<string>();
             var array = IniReadSections();
             // Also requires an exact length: ("Song", 5) keeps "Song1" but not "Song12".
             return array.Where(s => resultLength == s.Length && s.Contains(sectionKey)).ToArray();
@@ -101,7 +99,6 @@ namespace NoteBoardLibrary
 
         public string[] IniReadSections(string sectionKey, int[] resultLength)
         {
-            var lst = new List<string>();
             var array = IniReadSections();
             // Keeps names whose length is any one of the given values.
             return array.Where(s => resultLength.Contains(s.Length) && s.Contains(sectionKey)).ToArray();

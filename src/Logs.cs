@@ -50,13 +50,7 @@ namespace NoteBoardLibrary
             //这样相当于可以覆盖写文件，但是不影响其他的进程写日志
             FileStream fs = new FileStream(appPath + @"\" + FileName + DateTime.Today.ToString("yyyy-MM-dd") + ".txt", FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
 
-            if (fs == null)
-                return;
-
             StreamWriter sw = new StreamWriter(fs);
-
-            if (sw == null) return;
-
             try
             {
                 //发生写入
@@ -73,8 +67,7 @@ namespace NoteBoardLibrary
                 if (sw != null)
                     sw.Close();
 
-                if(fs != null)
-                    fs.Close();
+                fs.Close();
             }
 
             #endregion

@@ -103,16 +103,16 @@ namespace NoteBoardLibrary
 
             //获取响应
             WebResponse response = request.GetResponse();
-            string responseStream = string.Empty;
+            string responseString = string.Empty;
             using (Stream stream = response.GetResponseStream()) //获取响应的字符串流
             {
                 using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
                 {
-                    responseStream = reader.ReadToEnd();
+                    responseString = reader.ReadToEnd();
 
                 }
             }
-            return responseStream;
+            return responseString;
         }
     }
 

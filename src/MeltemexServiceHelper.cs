@@ -124,18 +124,18 @@ namespace NoteBoardLibrary
 
                 Console.WriteLine("[debug] [1] [response Is{0}]", response == null ? "null" : "not null");
 
-                string responseStream = string.Empty;
+                string responseString = string.Empty;
                 using (Stream stream = response.GetResponseStream())
                 {
                     Console.WriteLine("[debug] [2] [responseStream Is{0}]", stream == null ? "null" : "not null");
                     using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
                     {
-                        responseStream = reader.ReadToEnd();
+                        responseString = reader.ReadToEnd();
                     }
                 }
                 Console.WriteLine("[debug] [3]");
 
-                return responseStream;
+                return responseString;
             }
             catch (System.Net.WebException e)
             {
@@ -185,11 +185,11 @@ namespace NoteBoardLibrary
                 stream = new FileStream(fileFullPath, FileMode.Create);
 
                 byte[] bArr = new byte[1024];
-                int size = responseStream.Read(bArr, 0, (int)bArr.Length);
+                int size = responseStream.Read(bArr, 0, bArr.Length);
                 while (size > 0)
                 {
                     stream.Write(bArr, 0, size);
-                    size = responseStream.Read(bArr, 0, (int)bArr.Length);
+                    size = responseStream.Read(bArr, 0, bArr.Length);
                 }
                 return true;
             }
@@ -255,7 +255,7 @@ namespace NoteBoardLibrary
                     stream = new FileStream(fileFullPath, FileMode.Create);
 
                     byte[] bArr = new byte[1024];
-                    int size = responseStream.Read(bArr, 0, (int)bArr.Length);
+                    int size = responseStream.Read(bArr, 0, bArr.Length);
                     while (size > 0)
                     {
                         //终止下载
@@ -270,7 +270,7 @@ namespace NoteBoardLibrary
                         stream.Write(bArr, 0, size);
                         // Counts the chunk just written, so the total reaches the bytes received.
                         AlreadyDownloadSize += size;
-                        size = responseStream.Read(bArr, 0, (int)bArr.Length);
+                        size = responseStream.Read(bArr, 0, bArr.Length);
                     }
 
 

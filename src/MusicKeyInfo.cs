@@ -1,4 +1,3 @@
-using NoteBoardLibrary;
 using System;
 
 namespace NoteBoardLibrary

@@ -607,24 +607,23 @@ namespace NoteBoardLibrary
                     SharpOrFlatLabels[index].AutoSize = true;
                     // A space's height in MusicFont raises the sign above the chord baseline, so
                     // it reads as superscript.
-                    SizeF patSize = TextRenderer.MeasureText(" ", MusicFont, proposedSize,
+                    SizeF padSize = TextRenderer.MeasureText(" ", MusicFont, proposedSize,
                                     TextFormatFlags.NoPadding);
                     SharpOrFlatLabels[index].Text = chordText[index].Substring(0, 1);
                     label.Text = chordText[index].Substring(1);
 
-                    int lHeight = SharpOrFlatLabels[index].Height;
                     SharpOrFlatLabels[index].AutoSize = false;
                     // 主和弦字体的尺寸与其#及b符号用的字体的高度不一样
                     textSize = TextRenderer.MeasureText(SharpOrFlatLabels[index].Text, MusicFont, proposedSize,
                                                         TextFormatFlags.NoPadding);
                     // 防止不同字体的高度导致目标字体下沉
-                    SharpOrFlatLabels[index].Location = new Point((int)x, (int)(y - patSize.Height));
+                    SharpOrFlatLabels[index].Location = new Point((int)x, (int)(y - padSize.Height));
                     // The label is half the sign's measured width. The sign label is no longer
                     // auto-sized, so this setting holds.
                     SharpOrFlatLabels[index].Width = textSize.Width / 2;
-                    SharpOrFlatLabels[index].Height = (int)Math.Ceiling((patSize.Height + textSize.Height));
+                    SharpOrFlatLabels[index].Height = (int)Math.Ceiling(padSize.Height + textSize.Height);
                     // 将其加到总宽度上去
-                    x += textSize.Width - patSize.Width * 0.7f;
+                    x += textSize.Width - padSize.Width * 0.7f;
 
                     textSize = TextRenderer.MeasureText(label.Text, ChordFont, proposedSize,
                                                         TextFormatFlags.NoPadding);

@@ -59,7 +59,7 @@ namespace NoteBoardLibrary
         /// Matches a line holding only a time tag such as "[01:23.45]". Such lines are dropped on
         /// load.
         /// </summary>
-        private Regex reg = new Regex(@"^\[[0-9][0-9]:[0-9][0-9].[0-9][0-9]\]$");
+        private Regex timeTagLineReg = new Regex(@"^\[[0-9][0-9]:[0-9][0-9].[0-9][0-9]\]$");
         private DataLogic database = new DataLogic();
         private string fileFullPath;
         public string FileFullPath
@@ -86,7 +86,7 @@ namespace NoteBoardLibrary
                 // A file that cannot be read throws out of the setter, after the path and key
                 // state above are already replaced.
                 NoteAndKey noteKey = GetNoteFromFile(value);
-                this.notes = (noteKey.Notes).ToArray();
+                this.notes = noteKey.Notes.ToArray();
                 noteAttribute = noteKey.Attribute;
 
                 // -1 in every position means nothing has been read yet.
@@ -232,14 +232,14 @@ namespace NoteBoardLibrary
                 // "||" is swapped for the first character from '!' upward that the line does not
                 // contain, so the split cannot see it. '&' is skipped because TrimStart would
                 // strip it if it landed at the start.
-                for (char charLcl = '!'; charLcl < Char.MaxValue; charLcl++)
+                for (char candidate = '!'; candidate < Char.MaxValue; candidate++)
                 {
-                    if (charLcl == LyricStartChar[0])
+                    if (candidate == LyricStartChar[0])
                         continue;
-                    if (!lyricNote.Contains(charLcl))
+                    if (!lyricNote.Contains(candidate))
                     {
-                        lyricNote = lyricNote.Replace("||", charLcl.ToString());
-                        replaceChar = charLcl;
+                        lyricNote = lyricNote.Replace("||", candidate.ToString());
+                        replaceChar = candidate;
                         break;
                     }
                 }
@@ -483,7 +483,7 @@ namespace NoteBoardLibrary
                 if (beforePos < 0)
                     return new NoteInfo();
 
-                NoteTypes noteType = NoteAnalysis.AnalysisNote(notes[beforePos]);
+                NoteTypes noteType;
                 for (; beforePos >= 0; beforePos--)
                 {
                     noteType = NoteAnalysis.AnalysisNote(notes[beforePos]);
@@ -498,13 +498,13 @@ namespace NoteBoardLibrary
                             // before a lyric line is taken in with it.
                             if (beforePos > 0)
                             {
-                                var atp = NoteAnalysis.AnalysisNote(notes[beforePos - 1]);
-                                if (atp == NoteTypes.Chord)
+                                var lineBeforeType = NoteAnalysis.AnalysisNote(notes[beforePos - 1]);
+                                if (lineBeforeType == NoteTypes.Chord)
                                 {
                                     beforePos--;
                                     noteInfo.Chords.AddRange(notes[beforePos].Split(SpaceSplitChar, StringSplitOptions.RemoveEmptyEntries));
                                 }
-                                else if (atp == NoteTypes.ChordLevel)
+                                else if (lineBeforeType == NoteTypes.ChordLevel)
                                 {
                                     beforePos--;
                                     noteInfo.ChordIsLevel = true;
@@ -602,7 +602,7 @@ namespace NoteBoardLibrary
                     noteLine.Append(text);
                     if (text.Length > 0)
                     {
-                        if (reg.IsMatch(text))
+                        if (timeTagLineReg.IsMatch(text))
                         {
                             noteLine.Clear();
                         }
