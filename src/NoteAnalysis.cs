@@ -44,16 +44,17 @@ namespace NoteBoardLibrary
                 // 若含有非和弦级数字符
                 // The degree test reads the line in lower case; the chord test reads it as written.
                 note = note.Trim().Trim(new[] { '{', '}' });
+                string lowerNote = note.ToLower();
                 // Degree tokens are split on space and split characters; bar '|' and dash '-'
                 // tokens are dropped before the first-character check.
-                var charArray = note.ToLower().Split(NoteResouce.SpaceSplitChar.Union(NoteResouce.SplitChar).ToArray(), StringSplitOptions.RemoveEmptyEntries).
+                var charArray = lowerNote.Split(NoteResouce.SpaceSplitChar.Union(NoteResouce.SplitChar).ToArray(), StringSplitOptions.RemoveEmptyEntries).
                     Where(x => x != "|" && x != "-");
                 // Except works on distinct characters, so Count() == 0 means no character falls
                 // outside the allowed set. An empty or all-separator line passes All and counts as
                 // ChordLevel. A token that is only "#" or "b" is empty after the trim and is no
                 // degree.
                 if (charArray.All(x => NoteAnalysis.ChordLevelChars.Contains(x.TrimStart('#', 'b').FirstOrDefault()))
-                    && note.ToLower().Except(NoteAnalysis.ChordLevelChars.Union(NoteAnalysis.ChordChars)).Count() == 0)
+                    && lowerNote.Except(NoteAnalysis.ChordLevelChars.Union(NoteAnalysis.ChordChars)).Count() == 0)
                     return NoteTypes.ChordLevel;
                 else if (note.Except(NoteAnalysis.ChordChars).Count() == 0)
                     return NoteTypes.Chord;
